@@ -26,8 +26,10 @@ namespace KactusDiscovery
         public static void AddTo(ServiceEndpoint endpoint)
         {
             foreach (var operation in endpoint.Contract.Operations)
-                if (operation.Behaviors.Find<DataContractSerializerOperationBehavior>() == null)
-                    operation.Behaviors.Add(new KnownTypesBehavior(operation));
+            {
+                operation.Behaviors.Remove<DataContractSerializerOperationBehavior>();
+                operation.Behaviors.Add(new KnownTypesBehavior(operation));
+            }
         }
     }
 }
