@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Security.Cryptography;
 using System.ServiceModel;
-using System.ServiceModel.Dispatcher;
 
 namespace ComBridge
 {
