@@ -291,10 +291,8 @@ namespace ComBridge
             {
                 g_data_in = p_data_in; 
                 
-                object[] EnviaSQL = (object[])p_data_in;
-
                 object[] pDataOUT;
-                int result = com.ProgramLogin(EnviaSQL, out  pDataOUT, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out  pDataOUT, out p_txtError);
                 
                 p_data_out = pDataOUT;
                 return result;
@@ -403,9 +401,8 @@ namespace ComBridge
         {
             try
             {
-                object[] pArrProgramaOut = (object[])pArrPrograma;
                 object[] pDataOut;
-                com.BuscarPathProgramaArreglo(pArrProgramaOut, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
 
                 pDataOUT = pDataOut;
             }
@@ -430,9 +427,7 @@ namespace ComBridge
         {
             try
             {
-                object[] objetito = (object[])pDataIN;
-                int result = com.GenerarRMT(objetito);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -455,8 +450,7 @@ namespace ComBridge
         {
             try
             {
-                object[] objetito = (object[])pDataIN;
-                com.AsignaEmpresa(objetito);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -479,9 +473,8 @@ namespace ComBridge
         {
             try
             {
-                object[] objetito = (object[])pDataIN;
                 object[]pDataOut;
-                int result = com.EjecutarSQL(objetito, out pDataOut, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return result;
             }
@@ -492,18 +485,16 @@ namespace ComBridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] objetito = (object[])pDataIN;
                 object[]pDataOut;
-                int result = com.EjecutarSQL(objetito, out pDataOut, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] objetito = (object[])pDataIN;
                 object[]pDataOut;
-                int result = com.EjecutarSQL(objetito, out pDataOut, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return result;
             }
